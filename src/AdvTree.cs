@@ -14,8 +14,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Reflection;
-using RentaZo.AdvTree.Design;
-using LANREZO.LANREZOBar83Source;
 
 
 namespace RentaZo.AdvTree

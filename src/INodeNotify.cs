@@ -1,0 +1,9 @@
+namespace RentaZo.AdvTree
+{
+    /// <summary>
+    /// Marks a control that holds nodes.
+    /// </summary>
+    public interface INodeNotify
+    {
+    }
+}
