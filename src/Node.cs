@@ -58,16 +58,21 @@ namespace RentaZo.AdvTree
             }
             #endregion
 
+            #region Name
             public override string Name
             {
                 get { return _Owner.Text; }
             }
+            #endregion
 
+            #region Role
             public override AccessibleRole Role
             {
                 get { return AccessibleRole.OutlineItem; }
             }
+            #endregion
 
+            #region Parent
             public override AccessibleObject Parent
             {
                 get
@@ -81,16 +86,21 @@ namespace RentaZo.AdvTree
                         return (null);
                 }
             }
+            #endregion
 
+            #region GetChildCount
             public override int GetChildCount()
             {
                 return (_Owner.Nodes.Count);
             }
+            #endregion
 
+            #region GetChild
             public override AccessibleObject GetChild(int iIndex)
             {
                 return (_Owner.Nodes[iIndex].AccessibleObject);
             }
+            #endregion
         }
         #endregion
     }
