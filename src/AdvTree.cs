@@ -209,7 +209,7 @@ namespace RentaZo.AdvTree
             {
                 get
                 {
-                    if (_Owner != null && !_Owner.IsDisposed)
+                    if (_Owner != null && !_Owner.IsDisposed && _Owner.Parent != null)
                         return(_Owner.Parent.AccessibilityObject);
                     else
                         return (null);
