@@ -20,8 +20,8 @@ namespace RentaZo.AdvTree
         private BindingMemberInfo _ValueMember;
         private CurrencyManager _DataManager = null;
         private bool _Initializing = false;
-        private EventHandler adf;
-        private EventHandler adg;
+        private EventHandler _ValueMemberChanged;
+        private EventHandler _SelectedValueChanged;
         #endregion
 
         #region Constructor
@@ -69,15 +69,15 @@ namespace RentaZo.AdvTree
         [Category("PropertyChanged"), Description("Occurs when ValueMember property has changed.")]
         public event EventHandler ValueMemberChanged
         {
-            add { adf += value; }
-            remove { adf -= value; }
+            add { _ValueMemberChanged += value; }
+            remove { _ValueMemberChanged -= value; }
         }
 
         [Category("PropertyChanged"), Description("Occurs when SelectedValue property has changed.")]
         public event EventHandler SelectedValueChanged
         {
-            add { adg += value; }
-            remove { adg -= value; }
+            add { _SelectedValueChanged += value; }
+            remove { _SelectedValueChanged -= value; }
         }
         #endregion
 

@@ -110,13 +110,13 @@ namespace RentaZo.AdvTree
         {
             // The handler is copied to a local first, so a handler removed after the null check is
             // not called through a null reference.
-            System.EventHandler eh = adf;
+            System.EventHandler eh = _ValueMemberChanged;
             if (eh != null)
                 eh(this, e);
         }
         protected virtual void OnSelectedValueChanged(EventArgs e)
         {
-            EventHandler eh = adg;
+            EventHandler eh = _SelectedValueChanged;
             if (eh != null)
                 eh(this, e);
         }
