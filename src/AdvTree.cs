@@ -49,11 +49,11 @@ namespace RentaZo.AdvTree
                 // change.
                 if (_DataManager != null)
                 {
-                    string foundIndex = _ValueMember.BindingField;
-                    if (string.IsNullOrEmpty(foundIndex))
+                    string fieldName = _ValueMember.BindingField;
+                    if (string.IsNullOrEmpty(fieldName))
                         throw new InvalidOperationException("ValueMember property must be set to be able to set SelectedValue");
 
-                    PropertyDescriptor pd = _DataManager.GetItemProperties().Find(foundIndex, true);
+                    PropertyDescriptor pd = _DataManager.GetItemProperties().Find(fieldName, true);
                     // The data manager's non-public instance method named Find is looked up by
                     // reflection and called with the property descriptor, the value and true.
                     MethodInfo mi = _DataManager.GetType().GetMethod("Find", BindingFlags.Instance | BindingFlags.NonPublic);
